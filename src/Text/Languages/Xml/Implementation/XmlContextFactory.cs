@@ -143,7 +143,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
             // Stops once tokenCount is used up or no earlier end tag name or start tag closing
             // delimiter exists. The post-decrement means the loop body runs tokenCount times at
             // most.
-            while ((tokenCount-- > 0) && reader.GoToPreviousTokenWithId(XmlTokenId.EndTagName, XmlTokenId.StartTagEndDelimiter)) {
+            while ((tokenCount-- > 0) && reader.GoToPreviousTokenWithId(XmlTokenId.EndTagText, XmlTokenId.StartTagEndDelimiter)) {
                 token = reader.Token;
                 if (token == null)
                     continue;
@@ -178,7 +178,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                         skippedParts.Insert(0, parts);
                         continue;
                     // _</yyy This is the name of an end tag
-                    case XmlTokenId.EndTagName:
+                    case XmlTokenId.EndTagText:
                         currentQualifiedNameStack.Push(reader.TokenText.Trim());
                         continue;
                 }
@@ -379,8 +379,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                     try {
                         // Looking ahead stops at the next attribute name or at the tag end, so
                         // only a value belonging to this attribute is read.
-                        reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagAttributeValue, XmlTokenId.StartTagEndDelimiter);
-                        if (reader.Token.Id == XmlTokenId.StartTagAttributeValue)
+                        reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagAttributeValueText, XmlTokenId.StartTagEndDelimiter);
+                        if (reader.Token.Id == XmlTokenId.StartTagAttributeValueText)
                             value = reader.TokenText.Trim();
                     }
                     finally {
@@ -467,22 +467,20 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 switch (reader.Token.Id) {
                     // A token ID of -1 is handled as plain text.
                     case -1:
-                    case XmlTokenId.Text:
+                    case XmlTokenId.Default:
                     case XmlTokenId.Whitespace:
-                    case XmlTokenId.EntityReference:
-                    case XmlTokenId.CharacterReference:
+                    case XmlTokenId.Entity:
                     case XmlTokenId.EndTagStartDelimiter:
                     case XmlTokenId.ProcessingInstructionStartDelimiter:
                     case XmlTokenId.StartTagStartDelimiter:
-                    case XmlTokenId.EndTagWhitespace:
                     case XmlTokenId.CommentStartDelimiter:
-                    case XmlTokenId.CDataStartDelimiter:
-                    case XmlTokenId.DocumentTypeStartDelimiter:
-                    case XmlTokenId.XmlDeclarationStartDelimiter: {
+                    case XmlTokenId.CDataSectionStartDelimiter:
+                    case XmlTokenId.DocTypeDeclarationStartDelimiter:
+                    case XmlTokenId.DeclarationStartDelimiter: {
                         context.Type = XmlContextType.Default;
 
                         // Inside an entity reference
-                        if (reader.Token.Id == XmlTokenId.EntityReference && !reader.IsAtTokenStart) {
+                        if (reader.Token.Id == XmlTokenId.Entity && !reader.IsAtTokenStart) {
                             context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
                         }
                         else {
@@ -516,7 +514,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                     }
 
                     // </name or </qname
-                    case XmlTokenId.EndTagName: {
+                    case XmlTokenId.EndTagText: {
                         context.Type = XmlContextType.EndTagName;
                         context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
                         break;
@@ -527,7 +525,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                         // The cursor just before ">" is still at the end of the end tag name.
                         if (reader.IsAtTokenStart) {
                             reader.ReadTokenReverse();
-                            if (reader.Token != null && reader.Token.Id == XmlTokenId.EndTagName) {
+                            if (reader.Token != null && reader.Token.Id == XmlTokenId.EndTagText) {
                                 context.Type = XmlContextType.EndTagName;
                                 context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
                             }
@@ -552,7 +550,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                     }
 
                     // Attribute name followed by an equal sign
-                    case XmlTokenId.StartTagAttributeEquals: {
+                    case XmlTokenId.StartTagAttributeValueStartDelimiter: {
                         // Only the cursor just before "=" counts as being in the attribute name.
                         if (!reader.IsAtTokenStart)
                             break;
@@ -567,7 +565,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                     }
 
                     // Attribute value
-                    case XmlTokenId.StartTagAttributeValue:
+                    case XmlTokenId.StartTagAttributeValueText:
                     case XmlTokenId.StartTagAttributeValueEndDelimiter: {
                         // Set up the initialization to use a subset if a quote
                         if (reader.Token.Id == XmlTokenId.StartTagAttributeValueEndDelimiter) {
@@ -576,10 +574,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                             context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.StartOffset);
 
                             // Check for a preceding value
-                            if (reader.PeekTokenReverse().Id == XmlTokenId.StartTagAttributeValue)
+                            if (reader.PeekTokenReverse().Id == XmlTokenId.StartTagAttributeValueText)
                                 reader.GoToPreviousToken();
                         }
-                        if (reader.Token.Id == XmlTokenId.StartTagAttributeValue) {
+                        if (reader.Token.Id == XmlTokenId.StartTagAttributeValueText) {
                             reader.GoToCurrentTokenStart();
                             // The range is cut off at the line end so an unclosed quote running
                             // across lines covers only the current line.
@@ -591,7 +589,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                         // is StartTagOther.
                         if (reader.GoToPreviousToken()) {
                             if (reader.GoToPreviousToken()) {
-                                if (reader.Token.Id == XmlTokenId.StartTagWhitespace)
+                                if (reader.Token.Id == XmlTokenId.StartTagText)
                                     reader.GoToPreviousToken();
                                 if (reader.Token.Id == XmlTokenId.StartTagAttributeName) {
                                     attribute = new XmlNameParts();
@@ -605,16 +603,16 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                     }
 
                     // Whitespace or the end of a start tag
-                    case XmlTokenId.StartTagWhitespace:
+                    case XmlTokenId.StartTagText:
                     case XmlTokenId.StartTagEndDelimiter: {
                         bool hasAttribute = true;
 
                         // Check whether an attribute name precedes
-                        if (reader.Token.Id == XmlTokenId.StartTagWhitespace && reader.IsAtTokenStart && reader.PeekTokenReverse().Id != XmlTokenId.StartTagAttributeName)
+                        if (reader.Token.Id == XmlTokenId.StartTagText && reader.IsAtTokenStart && reader.PeekTokenReverse().Id != XmlTokenId.StartTagAttributeName)
                             hasAttribute = false;
                         else if (reader.Token.Id == XmlTokenId.StartTagEndDelimiter) {
                             switch (reader.PeekTokenReverse().Id) {
-                                case XmlTokenId.StartTagWhitespace:
+                                case XmlTokenId.StartTagText:
                                 case XmlTokenId.StartTagAttributeName:
                                     break;
                                 default:

@@ -90,10 +90,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <returns><c>true</c> if the previous token is missing or is not text or whitespace; otherwise, <c>false</c>.</returns>
 		private static bool IsAfterMarkup(ITextSnapshotReader reader) {
 			switch (GetPreviousToken(reader)?.Id) {
-				case XmlTokenType.Text:
-				case XmlTokenType.EntityReference:
-				case XmlTokenType.CharacterReference:
-				case XmlTokenType.Whitespace:
+				case XmlTokenId.Default:
+				case XmlTokenId.Entity:
+				case XmlTokenId.Whitespace:
 					return false;
 
 				default:
@@ -158,7 +157,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				string newValue = null;
 
 				switch (advanced != null ? advanced.Id : (int?)null) {
-					case XmlTokenType.Whitespace:
+					case XmlTokenId.Whitespace:
 						newIndent = null;
 
 						// Remove whitespace at the start of the document
@@ -196,9 +195,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							newValue = "\n";
 						break;
 
-					case XmlTokenType.Text:
-					case XmlTokenType.EntityReference:
-					case XmlTokenType.CharacterReference:
+					case XmlTokenId.Default:
+					case XmlTokenId.Entity:
 						if (!(reformatState.GetCurrentTag()?.IsSelfClosing() ?? false))
 							break;
 
@@ -209,13 +207,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						int? textPreviousId = GetPreviousToken(reader)?.Id;
 						bool isAfterText;
 						switch (textPreviousId) {
-							case XmlTokenType.Text:
-							case XmlTokenType.EntityReference:
-							case XmlTokenType.CharacterReference:
-							case XmlTokenType.Whitespace:
-							case XmlTokenType.EndTagEndDelimiter:
-							case XmlTokenType.CommentEndDelimiter:
-							case XmlTokenType.CDataEndDelimiter:
+							case XmlTokenId.Default:
+							case XmlTokenId.Entity:
+							case XmlTokenId.Whitespace:
+							case XmlTokenId.EndTagEndDelimiter:
+							case XmlTokenId.CommentEndDelimiter:
+							case XmlTokenId.CDataSectionEndDelimiter:
 								isAfterText = true;
 								break;
 
@@ -231,7 +228,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.ResetLine();
 						break;
 
-					case XmlTokenType.CDataStartDelimiter:
+					case XmlTokenId.CDataSectionStartDelimiter:
 						if (!(reformatState.GetCurrentTag()?.IsSelfClosing() ?? false) || !IsAfterMarkup(reader))
 							break;
 
@@ -242,12 +239,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.ResetLine();
 						break;
 
-					case XmlTokenType.StartTagStartDelimiter:
-					case XmlTokenType.CommentStartDelimiter:
-					case XmlTokenType.ProcessingInstructionStartDelimiter:
-					case XmlTokenType.DocumentTypeStartDelimiter:
-					case XmlTokenType.XmlDeclarationStartDelimiter:
-						if (advanced.Id == XmlTokenType.StartTagStartDelimiter)
+					case XmlTokenId.StartTagStartDelimiter:
+					case XmlTokenId.CommentStartDelimiter:
+					case XmlTokenId.ProcessingInstructionStartDelimiter:
+					case XmlTokenId.DocTypeDeclarationStartDelimiter:
+					case XmlTokenId.DeclarationStartDelimiter:
+						if (advanced.Id == XmlTokenId.StartTagStartDelimiter)
 							reformatState.PushTag();
 
 						if (!IsAfterMarkup(reader) || advanced.StartOffset <= reformatState.GetRange().StartOffset)
@@ -257,7 +254,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.ResetLine();
 						break;
 
-					case XmlTokenType.StartTagName:
+					case XmlTokenId.StartTagName:
 						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + advanced.Length);
 
 						// Update attribute spacing properties
@@ -271,14 +268,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 						break;
 
-					case XmlTokenType.AttributeName:
+					case XmlTokenId.StartTagAttributeName:
 						newIndent = reformatState.GetIndentLevel() + 1;
 						int? nameWidth = GetAttributeValueWidth(reader);
 
 						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + nameWidth.GetValueOrDefault());
 						break;
 
-					case XmlTokenType.AttributeValue:
+					case XmlTokenId.StartTagAttributeValueText:
 						newIndent = reformatState.GetIndentLevel() + 1;
 
 						// Remove attribute value line wrapping
@@ -286,12 +283,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + newValue.Length);
 						break;
 
-					case XmlTokenType.TagWhitespace:
+					case XmlTokenId.StartTagText:
 						newIndent = null;
 
 						int attributePreviousId = (GetPreviousToken(reader)?.Id ?? -2);
 						int attributeNextId = (reader.Token?.Id ?? -2);
-						if ((attributePreviousId == XmlTokenType.AttributeName) && (attributeNextId == XmlTokenType.AttributeValue)) {
+						if ((attributePreviousId == XmlTokenId.StartTagAttributeName) && (attributeNextId == XmlTokenId.StartTagAttributeValueText)) {
 							newValue = string.Empty;
 							break;
 						}
@@ -317,13 +314,13 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 								// Put each attribute on its own line when the tag has several attributes
 								if (reformatState.GetCurrentTag()?.GetHasEquals() == true)
 									newValue = "\r";
-								else if ((attributePreviousId == XmlTokenType.StartTagName) && this.HasTagWrapLength && (reformatState.GetOutputColumn() + attributeWidth.GetValueOrDefault() > this.TagWrapLength))
+								else if ((attributePreviousId == XmlTokenId.StartTagName) && this.HasTagWrapLength && (reformatState.GetOutputColumn() + attributeWidth.GetValueOrDefault() > this.TagWrapLength))
 									newValue = "\r";
 								break;
 						}
 						break;
 
-					case XmlTokenType.StartTagEndDelimiter:
+					case XmlTokenId.StartTagEndDelimiter:
 						newIndent = reformatState.GetIndentLevel() + 1;
 
 						if (tokenText == "<") {
@@ -338,7 +335,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 						if (this.AttributeSpacingMode != XmlAttributeSpacingMode.Preserve) {
 							// Separate the tag end from a directly preceding attribute value
-							if (GetPreviousToken(reader)?.Id == XmlTokenType.AttributeValueEndDelimiter) {
+							if (GetPreviousToken(reader)?.Id == XmlTokenId.StartTagAttributeValueEndDelimiter) {
 								if (advanced.StartOffset >= reformatState.GetRange().StartOffset) {
 									change.InsertText(advanced.StartOffset, "\n");
 									reformatState.SetOutputColumn(reformatState.GetOutputColumn() + 1);
@@ -349,7 +346,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.PopTag();
 						break;
 
-					case XmlTokenType.EndTagStartDelimiter:
+					case XmlTokenId.EndTagStartDelimiter:
 						string endTagName = reader.TokenText.Trim();
 						ElementInfo closedTag = reformatState.GetCurrentTag();
 						reformatState.DecrementIndent();
@@ -362,7 +359,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						if (advanced.StartOffset < reformatState.GetRange().StartOffset)
 							break;
 
-						if (GetPreviousToken(reader)?.Id != XmlTokenType.Whitespace) {
+						if (GetPreviousToken(reader)?.Id != XmlTokenId.Whitespace) {
 							change.InsertText(advanced.StartOffset, "\r");
 							reformatState.ResetLine();
 						}
@@ -370,7 +367,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						newIndent = reformatState.GetIndentLevel();
 						break;
 
-					case XmlTokenType.EndTagName:
+					case XmlTokenId.EndTagText:
 						newValue = tokenText.Trim();
 						break;
 				}
@@ -392,7 +389,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							// Only replace tokens in the range, or whitespace that overlaps the range bounds
 							TextSnapshotRange range = reformatState.GetRange();
 							if ((advanced.StartOffset >= range.StartOffset) ||
-								((advanced.Id == XmlTokenType.Whitespace) && (((advanced.EndOffset >= range.StartOffset) && (advanced.StartOffset < range.StartOffset)) || ((advanced.StartOffset < range.EndOffset) && (advanced.EndOffset >= range.EndOffset)))))
+								((advanced.Id == XmlTokenId.Whitespace) && (((advanced.EndOffset >= range.StartOffset) && (advanced.StartOffset < range.StartOffset)) || ((advanced.StartOffset < range.EndOffset) && (advanced.EndOffset >= range.EndOffset)))))
 								change.ReplaceText(advanced.TextRange, newValue);
 						}
 
@@ -416,26 +413,26 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			int savedOffset = reader.Offset;
 
 			IToken current = reader.Token;
-			if ((current != null) && (current.Id == XmlTokenType.AttributeValue))
+			if ((current != null) && (current.Id == XmlTokenId.StartTagAttributeValueText))
 				current = reader.ReadTokenReverse();
 
 			if (current != null) {
 				switch (current.Id) {
-					case XmlTokenType.StartTagEndDelimiter:
-					case XmlTokenType.AttributeName:
+					case XmlTokenId.StartTagEndDelimiter:
+					case XmlTokenId.StartTagAttributeName:
 						break;
 
 					default:
-						reader.GoToNextTokenWithId(XmlTokenType.AttributeName, XmlTokenType.StartTagEndDelimiter);
+						reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagEndDelimiter);
 						break;
 				}
 			}
 
 			current = reader.Token;
-			if ((current != null) && (current.Id == XmlTokenType.AttributeName)) {
+			if ((current != null) && (current.Id == XmlTokenId.StartTagAttributeName)) {
 				int startOffset = current.StartOffset;
-				reader.GoToNextTokenWithId(XmlTokenType.AttributeValueEndDelimiter, XmlTokenType.StartTagEndDelimiter);
-				if (reader.Token.Id == XmlTokenType.AttributeValueEndDelimiter)
+				reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeValueEndDelimiter, XmlTokenId.StartTagEndDelimiter);
+				if (reader.Token.Id == XmlTokenId.StartTagAttributeValueEndDelimiter)
 					result = reader.Token.EndOffset - startOffset;
 			}
 
@@ -458,7 +455,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			bool? result = null;
 			while (result == null) {
-				if (!reader.GoToNextTokenWithId(XmlTokenType.Whitespace, XmlTokenType.CDataEndDelimiter, XmlTokenType.EndTagStartDelimiter, XmlTokenType.CommentStartDelimiter, XmlTokenType.DocumentTypeStartDelimiter, XmlTokenType.XmlDeclarationStartDelimiter, XmlTokenType.Invalid, XmlTokenType.ProcessingInstructionStartDelimiter, XmlTokenType.AttributeValueStartDelimiter, XmlTokenType.StartTagStartDelimiter))
+				if (!reader.GoToNextTokenWithId(XmlTokenId.Whitespace, XmlTokenId.CDataSectionEndDelimiter, XmlTokenId.EndTagStartDelimiter, XmlTokenId.CommentStartDelimiter, XmlTokenId.DocTypeDeclarationStartDelimiter, XmlTokenId.DeclarationStartDelimiter, XmlTokenId.InvalidStartTagStartDelimiter, XmlTokenId.ProcessingInstructionStartDelimiter, XmlTokenId.StartTagAttributeValueStartDelimiter, XmlTokenId.StartTagStartDelimiter))
 					break;
 
 				if (reader.Position.Line != startPosition.Line) {
@@ -467,11 +464,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				}
 
 				switch (reader.Token?.Id) {
-					case XmlTokenType.Whitespace:
-					case XmlTokenType.CDataEndDelimiter:
+					case XmlTokenId.Whitespace:
+					case XmlTokenId.CDataSectionEndDelimiter:
 						break;
 
-					case XmlTokenType.EndTagStartDelimiter:
+					case XmlTokenId.EndTagStartDelimiter:
 						reader.ReadToken();
 
 						// Verify this end tag closes the current element
@@ -498,9 +495,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			int savedOffset = reader.Offset;
 			bool result = false;
 
-			if (reader.GoToNextTokenWithId(XmlTokenType.AttributeName, XmlTokenType.StartTagEndDelimiter)) {
-				if ((reader.Token?.Id == XmlTokenType.AttributeName) && reader.GoToNextTokenWithId(XmlTokenType.AttributeName, XmlTokenType.StartTagEndDelimiter))
-					result = (reader.Token?.Id == XmlTokenType.AttributeName);
+			if (reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagEndDelimiter)) {
+				if ((reader.Token?.Id == XmlTokenId.StartTagAttributeName) && reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagEndDelimiter))
+					result = (reader.Token?.Id == XmlTokenId.StartTagAttributeName);
 			}
 
 			reader.Offset = savedOffset;
@@ -518,31 +515,31 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			bool result = false;
 
 			switch (previousId) {
-				case XmlTokenType.StartTagEndDelimiter:
-				case XmlTokenType.CDataEndDelimiter:
+				case XmlTokenId.StartTagEndDelimiter:
+				case XmlTokenId.CDataSectionEndDelimiter:
 					result |= reformatState.GetCurrentTag()?.IsSelfClosing() ?? false;
 					break;
 
-				case XmlTokenType.EndTagEndDelimiter:
-				case XmlTokenType.CommentEndDelimiter:
-				case XmlTokenType.ProcessingInstructionEndDelimiter:
-				case XmlTokenType.DocumentTypeEndDelimiter:
-				case XmlTokenType.XmlDeclarationEndDelimiter:
+				case XmlTokenId.EndTagEndDelimiter:
+				case XmlTokenId.CommentEndDelimiter:
+				case XmlTokenId.ProcessingInstructionEndDelimiter:
+				case XmlTokenId.DocTypeDeclarationEndDelimiter:
+				case XmlTokenId.DeclarationEndDelimiter:
 					result = true;
 					break;
 			}
 
 			switch (currentId) {
-				case XmlTokenType.EndTagStartDelimiter:
-				case XmlTokenType.CDataStartDelimiter:
+				case XmlTokenId.EndTagStartDelimiter:
+				case XmlTokenId.CDataSectionStartDelimiter:
 					result |= reformatState.GetCurrentTag()?.IsSelfClosing() ?? false;
 					break;
 
-				case XmlTokenType.StartTagStartDelimiter:
-				case XmlTokenType.CommentStartDelimiter:
-				case XmlTokenType.ProcessingInstructionStartDelimiter:
-				case XmlTokenType.DocumentTypeStartDelimiter:
-				case XmlTokenType.XmlDeclarationStartDelimiter:
+				case XmlTokenId.StartTagStartDelimiter:
+				case XmlTokenId.CommentStartDelimiter:
+				case XmlTokenId.ProcessingInstructionStartDelimiter:
+				case XmlTokenId.DocTypeDeclarationStartDelimiter:
+				case XmlTokenId.DeclarationStartDelimiter:
 					result = true;
 					break;
 			}

@@ -1,4 +1,5 @@
 using System;
+using QuaneniaSoftware.Text.Lexing;
 using QuaneniaSoftware.Text.Tagging;
 using QuaneniaSoftware.Text.Tagging.Implementation;
 
@@ -40,6 +41,25 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			get {
 				return classificationTypeProvider;
 			}
+		}
+
+		/// <summary>
+		/// Returns the classification type of a token, by its id.
+		/// </summary>
+		/// <param name="token">The <see cref="IToken"/> to classify.</param>
+		/// <returns>The <see cref="IClassificationType"/>, or <c>null</c> for a token that has none.</returns>
+		protected override IClassificationType ClassifyToken(IToken token) {
+			int id = token.Id;
+			if (XmlTokenId.IsXmlAttributeClassificationType(id)) return classificationTypeProvider.XmlAttribute;
+			if (XmlTokenId.IsXmlAttributeValueClassificationType(id)) return classificationTypeProvider.XmlAttributeValue;
+			if (XmlTokenId.IsXmlCDataSectionClassificationType(id)) return classificationTypeProvider.XmlCDataSection;
+			if (XmlTokenId.IsXmlCommentClassificationType(id)) return classificationTypeProvider.XmlComment;
+			if (XmlTokenId.IsXmlDeclarationClassificationType(id)) return classificationTypeProvider.XmlDeclaration;
+			if (XmlTokenId.IsXmlDelimiterClassificationType(id)) return classificationTypeProvider.XmlDelimiter;
+			if (XmlTokenId.IsXmlEntityClassificationType(id)) return classificationTypeProvider.XmlEntity;
+			if (XmlTokenId.IsXmlNameClassificationType(id)) return classificationTypeProvider.XmlName;
+			if (XmlTokenId.IsXmlProcessingInstructionClassificationType(id)) return classificationTypeProvider.XmlProcessingInstruction;
+			return null;
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// A null result means no extra namespace prefixes apply, which leaves the reader's default
 		/// handling in place.
 		/// </summary>
-		private static XmlParserContext CreateXmlParserContext(ISyntaxLanguage language) {
+		private static System.Xml.XmlParserContext CreateXmlParserContext(ISyntaxLanguage language) {
 
 			var schemaResolver = (language != null ? language.GetService<IXmlSchemaResolver>() : null);
 			if ((schemaResolver != null) && (schemaResolver.DefaultNamespacePrefixMappings != null) && (schemaResolver.DefaultNamespacePrefixMappings.Count > 0)) {
@@ -84,7 +84,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				foreach (var preferredNamespaceInfo in schemaResolver.DefaultNamespacePrefixMappings)
 					namespaceManager.AddNamespace(preferredNamespaceInfo.Key, preferredNamespaceInfo.Value);
 
-				return new XmlParserContext(nameTable, namespaceManager, null, XmlSpace.Default);
+				return new System.Xml.XmlParserContext(nameTable, namespaceManager, null, XmlSpace.Default);
 			}
 
 			return null;
@@ -246,9 +246,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// </summary> 
 		/// <param name="reader">The <see cref="TextReader"/> to create the reader.</param>
 		/// <param name="settings">The <see cref="XmlReaderSettings"/> to create the reader.</param>
-		/// <param name="context">The <see cref="XmlParserContext"/> to create the reader.</param>
+		/// <param name="context">The <see cref="System.Xml.XmlParserContext"/> to create the reader.</param>
 		/// <returns>The <see cref="XmlReader"/> object.</returns>
-		protected virtual XmlReader CreateXmlReader(TextReader reader, XmlReaderSettings settings, XmlParserContext context) {
+		protected virtual XmlReader CreateXmlReader(TextReader reader, XmlReaderSettings settings, System.Xml.XmlParserContext context) {
 			return XmlReader.Create(reader, settings, context);
 		}
 		

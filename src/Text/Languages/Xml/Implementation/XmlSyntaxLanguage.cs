@@ -1,0 +1,24 @@
+using QuaneniaSoftware.Text.Implementation;
+using QuaneniaSoftware.Text.Languages.Xml.Lexing;
+using QuaneniaSoftware.Text.Lexing;
+using QuaneniaSoftware.Text.Tagging;
+
+namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
+
+	/// <summary>
+	/// Represents the XML language: the start that the host creates. It creates the language's services
+	/// and registers them.
+	/// </summary>
+	public class XmlSyntaxLanguage : SyntaxLanguage {
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="XmlSyntaxLanguage"/> class.
+		/// </summary>
+		public XmlSyntaxLanguage() : base("Xml") {
+			this.RegisterService<ILexer>(new XmlLexer());
+			IXmlClassificationTypeProvider classificationTypeProvider = new XmlClassificationTypeProvider();
+			this.RegisterService<IXmlClassificationTypeProvider>(classificationTypeProvider);
+			this.RegisterService<ICodeDocumentTaggerProvider>(new XmlTokenTaggerProvider(classificationTypeProvider));
+		}
+	}
+}
