@@ -114,9 +114,9 @@ namespace QuaneniaSoftware.Text.Parsing.Implementation {
 
 		public bool HasChildren => Children.Any(c => c != null);
 
-		/// <summary>Returns the child whose range holds the offset.</summary>
+		/// <summary>Returns the child whose range holds the offset; where several do, the one that starts last.</summary>
 		public IAstNode FindChildNode(int offset) {
-			return Children.FirstOrDefault(c => (c != null) && c.StartOffset.HasValue && c.EndOffset.HasValue && (c.StartOffset.Value <= offset) && (offset < c.EndOffset.Value));
+			return Children.LastOrDefault(c => (c != null) && c.StartOffset.HasValue && c.EndOffset.HasValue && (c.StartOffset.Value <= offset) && (offset < c.EndOffset.Value));
 		}
 
 		/// <summary>Returns the deepest descendant whose range holds the offset.</summary>
