@@ -19,6 +19,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			IXmlClassificationTypeProvider classificationTypeProvider = new XmlClassificationTypeProvider();
 			this.RegisterService<IXmlClassificationTypeProvider>(classificationTypeProvider);
 			this.RegisterService<ICodeDocumentTaggerProvider>(new XmlTokenTaggerProvider(classificationTypeProvider));
+			this.RegisterService<IXmlSchemaResolver>(new XmlSchemaResolver());
+			this.RegisterService<IXmlValidator>(new XmlValidator());
+			this.RegisterService<XmlContextFactory>(new XmlContextFactory());
 		}
 	}
 }
