@@ -121,6 +121,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				case XmlValidationMode.Dtd:
 				case XmlValidationMode.SchemaWithDtd:
 					readerSettings.DtdProcessing = DtdProcessing.Parse;
+					// An external DTD is read only through a resolver.
+					readerSettings.XmlResolver = new XmlUrlResolver();
 					break;
 			}
 
