@@ -19,6 +19,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			IXmlClassificationTypeProvider classificationTypeProvider = new XmlClassificationTypeProvider();
 			this.RegisterService<IXmlClassificationTypeProvider>(classificationTypeProvider);
 			this.RegisterService<ICodeDocumentTaggerProvider>(new XmlTokenTaggerProvider(classificationTypeProvider));
+			this.RegisterService<ILineCommenter>(new XmlLineCommenter());
+			this.RegisterService<IExampleTextProvider>(new XmlExampleTextProvider());
 		}
 	}
 }
