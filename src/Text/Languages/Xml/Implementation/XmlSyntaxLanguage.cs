@@ -22,6 +22,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			this.RegisterService<IXmlSchemaResolver>(new XmlSchemaResolver());
 			this.RegisterService<IXmlValidator>(new XmlValidator());
 			this.RegisterService<XmlContextFactory>(new XmlContextFactory());
+			this.RegisterService<ILineCommenter>(new XmlLineCommenter());
+			this.RegisterService<IExampleTextProvider>(new XmlExampleTextProvider());
 		}
 	}
 }
