@@ -5,8 +5,8 @@ public class WordFilterTests {
 
 	[Theory]
 	[InlineData(null, "urn:t", "urn:t|urn:o|", "")]
-	[InlineData("NoneSpecified", " urn:t ", "urn:o|", "urn:t")]
-	[InlineData("urn:a  DefaultNone\tUseNamedItem", "urn:t", "urn:a||urn:t", "urn:o|DefaultNone|UseNamedItem")]
+	[InlineData("##other", " urn:t ", "urn:o|", "urn:t")]
+	[InlineData("urn:a  ##local\t##targetNamespace", "urn:t", "urn:a||urn:t", "urn:o|##local|##targetNamespace")]
 	public void ModesAllowAndDenyWords(string mode, string words, string allowed, string denied) {
 		var filter = new WordFilter(mode, words);
 		foreach (var word in allowed.Split('|'))

@@ -43,7 +43,7 @@ public class XmlSchemaResolverTests {
 		Assert.Null(resolver.GetChildSchemaElement(root, new XmlQualifiedName("b", "urn:o")));
 	}
 
-	[Fact(Skip = "Reported: ResolveSchemaElement finds no abstract global element, so the ref to the head stays")]
+	[Fact]
 	public void AbstractHeadIsNotOffered() {
 		var resolver = Load(Tree);
 		Assert.Equal(Set("a", "b", "m1"), Names(resolver.GetChildSchemaElements(Get(resolver, "root"))));
@@ -61,13 +61,12 @@ public class XmlSchemaResolverTests {
 		Assert.Null(Get(resolver, "root"));
 	}
 
-	const string Keywords = "Reported: WordFilter knows DefaultAll/NoneSpecified/DefaultNone/UseNamedItem, not the ## keywords";
 
 	[Theory]
 	[InlineData("", "w,x")]
 	[InlineData(" namespace='urn:o'", "x")]
-	[InlineData(" namespace='##other'", "x", Skip = Keywords)]
-	[InlineData(" namespace='##targetNamespace'", "w", Skip = Keywords)]
+	[InlineData(" namespace='##other'", "x")]
+	[InlineData(" namespace='##targetNamespace'", "w")]
 	public void AnyOffersTheGlobalElementsItsNamespaceRuleAllows(string rule, string expected) {
 		var resolver = Load("<xs:element name='w'><xs:complexType><xs:sequence><xs:any" + rule + "/></xs:sequence></xs:complexType></xs:element>");
 		resolver.AddSchemaFromString(Xsd("<xs:element name='x'/>", "urn:o"));

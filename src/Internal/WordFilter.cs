@@ -49,11 +49,11 @@ namespace QuaneniaSoftware.Internal
             wordText = (wordText ?? String.Empty).Trim();
 
             // Determine selection mode
-            if ((modeDescription.Length == 0) || (modeDescription == "DefaultAll"))
+            if ((modeDescription.Length == 0) || (modeDescription == "##any"))
             {
                 this.Mode = FilterMode.DefaultAll;
             }
-            else if (modeDescription == "NoneSpecified")
+            else if (modeDescription == "##other")
             {
                 this.Mode = FilterMode.AllExceptSpecified;
                 // In this mode the whole trimmed word text is a single entry, not split into
@@ -65,21 +65,21 @@ namespace QuaneniaSoftware.Internal
                 // Parse the words
                 this.Mode = FilterMode.OnlySpecified;
                 // The words are split out of the mode description, not out of wordText; wordText
-                // only enters through the UseNamedItem keyword.
+                // only enters through the ##targetNamespace keyword.
                 var words = ParseWordText(modeDescription);
                 if (words != null)
                 {
                     foreach (var word in words)
                     {
-                        if (word == "DefaultNone")
+                        if (word == "##local")
                         {
-                            // DefaultNone adds the empty string, so an empty word is allowed; with
+                            // ##local adds the empty string, so an empty word is allowed; with
                             // no other words, nothing else passes.
                             this.wordList.Add(String.Empty);
                         }
-                        else if (word == "UseNamedItem")
+                        else if (word == "##targetNamespace")
                         {
-                            // UseNamedItem is replaced by the whole trimmed word text; duplicates
+                            // ##targetNamespace is replaced by the whole trimmed word text; duplicates
                             // collapse in the set.
                             this.wordList.Add(wordText);
                         }

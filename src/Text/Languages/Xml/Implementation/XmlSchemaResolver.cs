@@ -186,7 +186,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			// RefName is never null for a parsed element but is empty when there is no ref; an
 			// empty name simply finds no global element and the element itself is returned.
 			if ((element != null) && (element.RefName != null)) {
-				XmlSchemaElement refElement = this.GetGlobalSchemaElement(element.RefName);
+				XmlSchemaElement refElement = this.SchemaSet.GlobalElements[element.RefName] as XmlSchemaElement;
 				if (refElement != null)
 					return refElement;
 			}
