@@ -19,6 +19,73 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 	/// </summary>
 	public class XmlGrammar : Grammar {
 
+		/// <summary>
+		/// Initializes a new instance of the <see cref="XmlGrammar"/> class: declares the rules of XML and wires
+		/// in the callbacks.
+		/// </summary>
+		public XmlGrammar() {
+			NonTerminal document = new NonTerminal("CompilationUnit");
+			NonTerminal element = new NonTerminal("Element");
+			NonTerminal startTag = new NonTerminal("StartTag");
+			NonTerminal elementAttribute = new NonTerminal("ElementAttribute");
+			NonTerminal elementList = new NonTerminal("ElementList");
+			NonTerminal endTag = new NonTerminal("EndTag");
+			NonTerminal unmatchedEndTag = new NonTerminal("UnmatchedEndTag");
+			NonTerminal comment = new NonTerminal("Comment");
+			NonTerminal cDataSection = new NonTerminal("CDataSection");
+			Terminal startTagText = new Terminal(XmlTokenId.StartTagText, "white space");
+			Terminal startTagEndDelimiter = new Terminal(XmlTokenId.StartTagEndDelimiter, "> or />");
+			Terminal endTagStartDelimiter = new Terminal(XmlTokenId.EndTagStartDelimiter, "</");
+			Terminal endTagText = new Terminal(XmlTokenId.EndTagText, "end tag name");
+			Term endTagEnd = new Terminal(XmlTokenId.EndTagEndDelimiter, ">").Optional() + Do(CheckEndTagEndDelimiter);
+
+			// Comments and CDATA sections make nodes; processing instructions, the XML declaration and DOCTYPE do not.
+			// A DOCTYPE internal subset left open recovers at the next markup declaration or its end
+			comment.Production = Ast<Comment>() + new Terminal(XmlTokenId.CommentStartDelimiter, "<!--")
+				+ new Terminal(XmlTokenId.CommentText, "comment")["Value"].Optional() + new Terminal(XmlTokenId.CommentEndDelimiter, "-->");
+			cDataSection.Production = Ast<CDataSection>() + new Terminal(XmlTokenId.CDataSectionStartDelimiter, "<![CDATA[")
+				+ new Terminal(XmlTokenId.CDataSectionText, "CDATA")["Value"].Optional() + new Terminal(XmlTokenId.CDataSectionEndDelimiter, "]]>");
+			Term misc = comment | cDataSection
+				| new Terminal(XmlTokenId.ProcessingInstructionStartDelimiter, "<?") + new Terminal(XmlTokenId.ProcessingInstructionText, "processing instruction").Optional()
+					+ new Terminal(XmlTokenId.ProcessingInstructionEndDelimiter, "?>")
+				| new Terminal(XmlTokenId.DeclarationStartDelimiter, "<?xml") + new Terminal(XmlTokenId.DeclarationText, "declaration").Optional()
+					+ new Terminal(XmlTokenId.DeclarationEndDelimiter, "?>")
+				| new Terminal(XmlTokenId.DocTypeDeclarationStartDelimiter, "<!DOCTYPE")
+					+ (new Terminal(XmlTokenId.DocTypeDeclarationInternalSubsetStartDelimiter, "[") + new Terminal(XmlTokenId.DocTypeDeclarationInternalSubsetText, "internal subset").ZeroOrMore()
+						+ new Terminal(XmlTokenId.DocTypeDeclarationInternalSubsetEndDelimiter, "]").OnError(OnElementError)).Optional()
+					+ new Terminal(XmlTokenId.DocTypeDeclarationEndDelimiter, ">");
+
+			// A start tag: its name (white space in its place is an invalid name) and attributes; a stray character
+			// where an attribute name belongs is reported
+			startTag.Production = Ast<StartTag>()
+				+ (new Terminal(XmlTokenId.StartTagStartDelimiter, "<") | new Terminal(XmlTokenId.StartTagNextTagStartDelimiter, "<"))
+				+ (new Terminal(XmlTokenId.StartTagName, "start tag name")["Value"] | startTagText + Do(OnStartTagNameError) | Do(ReportStartTagNameError))
+				+ (startTagText + Do(OnAttributeNameError) | elementAttribute + Do(ExtendAttributeEndOffset)).ZeroOrMore();
+			elementAttribute.Production = Ast<ElementAttribute>() + new Terminal(XmlTokenId.StartTagAttributeName, "attribute name")["Value"] + startTagText.Optional()
+				+ (new Terminal(XmlTokenId.StartTagAttributeValueStartDelimiter, "=\"") + new Terminal(XmlTokenId.StartTagAttributeValueText, "attribute value")["TextValue"].Optional()
+					+ new Terminal(XmlTokenId.StartTagAttributeValueEndDelimiter, "\"").OnError(OnAttributeError)).OnError(OnAttributeError);
+
+			// An element: its start tag, then either ">" with the content and the end tag that closes it, or "/>";
+			// the matches before PushElement are the start tag, its end delimiter and the element node, and an
+			// element left open drops its last match, the content
+			element.Production = startTag["Value"]
+				+ ((startTagEndDelimiter["StartTagEndDelimiter"] + Ast<Element>() + Do(PushElement) + elementList
+						+ (endTag.When(CanCloseCurrentElement) | Do(TrimLastMatch))).When(IsSingleCharacterLookAhead)
+					| startTagEndDelimiter["StartTagEndDelimiter"].OnError(OnStartTagEndDelimiterError) + Ast<Element>());
+			endTag.Production = Ast<EndTag>() + endTagStartDelimiter + (endTagText["Value"] | Do(ReportEndTagTextError)) + endTagEnd;
+			unmatchedEndTag.Production = endTagStartDelimiter["EndTagStartDelimiter"] + (endTagText["EndTagText"] + Do(ReportEndTagError) | Do(ReportEndTagTextError)) + endTagEnd;
+
+			// Content: inside an element it stops at an end tag that some open element expects; at the top every
+			// end tag is unmatched
+			Term elementItem = element[StringTable.uQr(1700)] + Do(CloseElement);
+			elementList.Production = Ast<ElementList>()
+				+ (elementItem | misc | unmatchedEndTag.When(IsUnmatchedEndTag)).ZeroOrMore(XmlTokenId.EndTagStartDelimiter).OnError(OnContentError);
+			document.Production = Ast<CompilationUnit>() + (elementItem | misc | unmatchedEndTag).ZeroOrMore().OnError(OnContentError);
+			document.Initialize = InitializeContext;
+			document.Complete = ValidateDocument;
+			this.Root = document;
+		}
+
 		/// <summary>Skips ahead to a token where content parsing can resume.</summary>
 		private IParserErrorResult OnContentError(IParserState state) {
 			state.TokenReader.AdvanceTo(

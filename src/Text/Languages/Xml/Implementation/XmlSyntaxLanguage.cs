@@ -1,6 +1,7 @@
 using QuaneniaSoftware.Text.Implementation;
 using QuaneniaSoftware.Text.Languages.Xml.Lexing;
 using QuaneniaSoftware.Text.Lexing;
+using QuaneniaSoftware.Text.Parsing;
 using QuaneniaSoftware.Text.Tagging;
 
 namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
@@ -16,6 +17,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// </summary>
 		public XmlSyntaxLanguage() : base("Xml") {
 			this.RegisterService<ILexer>(new XmlLexer());
+			this.RegisterService<IParser>(new XmlParser());
 			IXmlClassificationTypeProvider classificationTypeProvider = new XmlClassificationTypeProvider();
 			this.RegisterService<IXmlClassificationTypeProvider>(classificationTypeProvider);
 			this.RegisterService<ICodeDocumentTaggerProvider>(new XmlTokenTaggerProvider(classificationTypeProvider));
