@@ -9,7 +9,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast {
 		public const int Comment = 15002;
 		public const int ElementAttribute = 15003;
 		public const int Element = 15004;
-		public const int ElementList = 15005;
+		/// <summary>A list of nodes: the document's root and an element's content, which the context factory walks.</summary>
+		public const int ElementList = CompilationUnit;
 		public const int StartTag = 15006;
 		public const int EndTag = 15007;
 	}

@@ -1,18 +1,7 @@
-using QuaneniaSoftware.Text.Parsing.Implementation;
-
 namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
 	/// <summary>
-	/// Represents the content of an element: its child elements, comments and CDATA sections.
+	/// Represents the content of an element: a list of nodes, as the document's root is.
 	/// </summary>
-	public class ElementList : AstNodeBase {
-
-		/// <summary>
-		/// Gets the ID of the AST node.
-		/// </summary>
-		public override int Id {
-			get {
-				return XmlAstNodeId.ElementList;
-			}
-		}
+	public class ElementList : CompilationUnit {
 	}
 }
