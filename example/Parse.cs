@@ -2,6 +2,7 @@ using System;
 using QuaneniaSoftware.Text.Implementation;
 using QuaneniaSoftware.Text.Languages.Xml;
 using QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation;
+using QuaneniaSoftware.Text.Languages.Xml.Implementation;
 using QuaneniaSoftware.Text.Parsing;
 
 namespace XmlAddonExample {
@@ -10,6 +11,16 @@ namespace XmlAddonExample {
 
 		/// <summary>Prints whether the text is well-formed, each parse error (line:col-line:col, 1-based) and the AST as an indented outline.</summary>
 		private static int Parse(CodeDocument document, string[] args) {
+			// The options set up the language's schema resolver and validator, then the text is parsed again.
+			string schema = Option(args, "--schema");
+			if (schema != null)
+				((XmlSchemaResolver)document.Language.GetService<IXmlSchemaResolver>()).LoadSchemaFromFile(schema);
+			var validator = (XmlValidator)document.Language.GetService<IXmlValidator>();
+			if (Option(args, "--mode") != null)
+				validator.Mode = (XmlValidationMode)Enum.Parse(typeof(XmlValidationMode), Option(args, "--mode"));
+			validator.DtdPath = Option(args, "--dtd-path");
+			document.SetText(document.CurrentSnapshot.Text);
+
 			var parseData = (IXmlParseData)document.ParseData;
 			Console.WriteLine("well-formed: " + (parseData.IsWellFormed ? "true" : "false"));
 			foreach (IParseError error in parseData.Errors) {
