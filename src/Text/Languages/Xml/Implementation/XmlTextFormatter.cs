@@ -175,7 +175,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							if (isLineDelimiters) {
 								switch (this.ElementSpacingMode) {
 									case XmlElementSpacingMode.Preserve:
-										newValue = tokenText.Replace("\r", string.Empty).Replace("\n", string.Empty);
+										newValue = tokenText.Replace(" ", string.Empty).Replace("\t", string.Empty);
 										break;
 
 									case XmlElementSpacingMode.NormalizeEmptyLines:
@@ -184,12 +184,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 										break;
 
 									case XmlElementSpacingMode.RemoveEmptyLines:
-										newValue = "\r";
+										newValue = "\n";
 										break;
 								}
 							}
 							else
-								newValue = "\r";
+								newValue = "\n";
 						}
 						else if (!reformatState.IsIndentApplied())
 							newValue = "\n";
@@ -224,7 +224,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						if (isAfterText || !IsLineBreakRequired(reformatState, textPreviousId ?? -2, advanced.Id))
 							break;
 
-						change.InsertText(advanced.StartOffset, "\r");
+						change.InsertText(advanced.StartOffset, "\n");
 						reformatState.ResetLine();
 						break;
 
@@ -235,7 +235,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						if (advanced.StartOffset <= reformatState.GetRange().StartOffset)
 							break;
 
-						change.InsertText(advanced.StartOffset, "\r");
+						change.InsertText(advanced.StartOffset, "\n");
 						reformatState.ResetLine();
 						break;
 
@@ -250,7 +250,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						if (!IsAfterMarkup(reader) || advanced.StartOffset <= reformatState.GetRange().StartOffset)
 							break;
 
-						change.InsertText(advanced.StartOffset, "\r");
+						change.InsertText(advanced.StartOffset, "\n");
 						reformatState.ResetLine();
 						break;
 
@@ -280,7 +280,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 						// Remove attribute value line wrapping
 						newValue = tokenText.Replace("\r", string.Empty).Replace("\n", string.Empty);
-						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + newValue.Length);
+						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + newValue.Length - tokenText.Length);
 						break;
 
 					case XmlTokenId.StartTagText:
@@ -301,21 +301,21 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							case XmlAttributeSpacingMode.NormalizeWhitespace:
 								// Wrap the attribute when it would exceed the tag wrap length
 								if (this.HasTagWrapLength && attributeWidth.HasValue && (reformatState.GetOutputColumn() + attributeWidth.GetValueOrDefault() > this.TagWrapLength))
-									newValue = "\r";
-								else if (this.AttributeSpacingMode == XmlAttributeSpacingMode.NormalizeWhitespace)
 									newValue = "\n";
+								else if (this.AttributeSpacingMode == XmlAttributeSpacingMode.NormalizeWhitespace)
+									newValue = " ";
 								break;
 
 							case XmlAttributeSpacingMode.SeparateLines:
-								newValue = "\n";
+								newValue = " ";
 								if (attributeWidth == null)
 									break;
 
 								// Put each attribute on its own line when the tag has several attributes
 								if (reformatState.GetCurrentTag()?.GetHasEquals() == true)
-									newValue = "\r";
+									newValue = "\n";
 								else if ((attributePreviousId == XmlTokenId.StartTagName) && this.HasTagWrapLength && (reformatState.GetOutputColumn() + attributeWidth.GetValueOrDefault() > this.TagWrapLength))
-									newValue = "\r";
+									newValue = "\n";
 								break;
 						}
 						break;
@@ -323,7 +323,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					case XmlTokenId.StartTagEndDelimiter:
 						newIndent = reformatState.GetIndentLevel() + 1;
 
-						if (tokenText == "<") {
+						if (tokenText == ">") {
 							reformatState.IncrementIndent();
 
 							ElementInfo openTag = reformatState.GetCurrentTag();
@@ -337,7 +337,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							// Separate the tag end from a directly preceding attribute value
 							if (GetPreviousToken(reader)?.Id == XmlTokenId.StartTagAttributeValueEndDelimiter) {
 								if (advanced.StartOffset >= reformatState.GetRange().StartOffset) {
-									change.InsertText(advanced.StartOffset, "\n");
+									change.InsertText(advanced.StartOffset, " ");
 									reformatState.SetOutputColumn(reformatState.GetOutputColumn() + 1);
 								}
 							}
@@ -360,7 +360,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							break;
 
 						if (GetPreviousToken(reader)?.Id != XmlTokenId.Whitespace) {
-							change.InsertText(advanced.StartOffset, "\r");
+							change.InsertText(advanced.StartOffset, "\n");
 							reformatState.ResetLine();
 						}
 
@@ -394,7 +394,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						}
 
 						// Check for the presence of new lines and reset the line state
-						if (newValue.Contains("\r"))
+						if (newValue.Contains("\n"))
 							reformatState.ResetLine();
 					}
 				}
@@ -413,7 +413,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			int savedOffset = reader.Offset;
 
 			IToken current = reader.Token;
-			if ((current != null) && (current.Id == XmlTokenId.StartTagAttributeValueText))
+			if ((current != null) && (current.Id == XmlTokenId.StartTagAttributeValueStartDelimiter))
 				current = reader.ReadTokenReverse();
 
 			if (current != null) {
