@@ -19,6 +19,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			IXmlClassificationTypeProvider classificationTypeProvider = new XmlClassificationTypeProvider();
 			this.RegisterService<IXmlClassificationTypeProvider>(classificationTypeProvider);
 			this.RegisterService<ICodeDocumentTaggerProvider>(new XmlTokenTaggerProvider(classificationTypeProvider));
+			var textFormatter = new XmlTextFormatter();
+			this.RegisterService<ITextFormatter>(textFormatter);
+			this.RegisterService<XmlTextFormatter>(textFormatter);
 		}
 	}
 }
