@@ -26,6 +26,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			this.RegisterService<XmlContextFactory>(new XmlContextFactory());
 			this.RegisterService<ILineCommenter>(new XmlLineCommenter());
 			this.RegisterService<IExampleTextProvider>(new XmlExampleTextProvider());
+			var textFormatter = new XmlTextFormatter();
+			this.RegisterService<ITextFormatter>(textFormatter);
+			this.RegisterService<XmlTextFormatter>(textFormatter);
 		}
 	}
 }
