@@ -36,17 +36,10 @@ public class XmlSchemaResolverTests {
 		var resolver = Load(Tree);
 		Assert.Equal(Set("m1", "root"), Names(resolver.GetGlobalSchemaElements()));
 		var root = Get(resolver, "root");
-		var children = Names(resolver.GetChildSchemaElements(root));
-		Assert.Superset(Set("a", "b", "m1"), children);
-		Assert.DoesNotContain("m2", children);
+		// The abstract head and the abstract member are left out of the children.
+		Assert.Equal(Set("a", "b", "m1"), Names(resolver.GetChildSchemaElements(root)));
 		Assert.Equal("b", resolver.GetChildSchemaElement(root, new XmlQualifiedName("b", "urn:t")).Name);
 		Assert.Null(resolver.GetChildSchemaElement(root, new XmlQualifiedName("b", "urn:o")));
-	}
-
-	[Fact]
-	public void AbstractHeadIsNotOffered() {
-		var resolver = Load(Tree);
-		Assert.Equal(Set("a", "b", "m1"), Names(resolver.GetChildSchemaElements(Get(resolver, "root"))));
 	}
 
 	[Fact]
