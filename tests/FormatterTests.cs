@@ -27,11 +27,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 		}
 
 		[Theory]
-		[InlineData(XmlAttributeSpacingMode.Preserve, "<r>\n\t<a  x=\"1\"   y=\"2\"/>\n\t<b\n z=\"3\"/>\n</r>")]
-		[InlineData(XmlAttributeSpacingMode.NormalizeWhitespace, "<r>\n\t<a x=\"1\" y=\"2\" />\n\t<b z=\"3\" />\n</r>")]
-		[InlineData(XmlAttributeSpacingMode.SeparateLines, "<r>\n\t<a\n\t\tx=\"1\"\n\t\ty=\"2\" />\n\t<b z=\"3\" />\n</r>")]
+		[InlineData(XmlAttributeSpacingMode.Preserve, "<r>\n\t<a  x=\"1\"   y= \"2\"/>\n\t<b\n z=\"3\"/>\n</r>")]
+		[InlineData(XmlAttributeSpacingMode.NormalizeWhitespace, "<r>\n\t<a x=\"1\" y= \"2\" />\n\t<b z=\"3\" />\n</r>")]
+		[InlineData(XmlAttributeSpacingMode.SeparateLines, "<r>\n\t<a\n\t\tx=\"1\"\n\t\ty= \"2\" />\n\t<b z=\"3\" />\n</r>")]
 		public void AttributeSpacingModes(XmlAttributeSpacingMode mode, string expected) {
-			Assert.Equal(expected, Format("<r>\n<a  x=\"1\"   y=\"2\"/><b\n z=\"3\"/>\n</r>", f => f.AttributeSpacingMode = mode));
+			Assert.Equal(expected, Format("<r>\n<a  x=\"1\"   y = \"2\"/><b\n z=\"3\"/>\n</r>", f => f.AttributeSpacingMode = mode));
 		}
 
 		[Theory]

@@ -288,7 +288,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 						int attributePreviousId = (GetPreviousToken(reader)?.Id ?? -2);
 						int attributeNextId = (reader.Token?.Id ?? -2);
-						if ((attributePreviousId == XmlTokenId.StartTagAttributeName) && (attributeNextId == XmlTokenId.StartTagAttributeValueText)) {
+						if ((attributePreviousId == XmlTokenId.StartTagAttributeName) && (attributeNextId == XmlTokenId.StartTagAttributeValueStartDelimiter)) {
 							newValue = string.Empty;
 							break;
 						}
