@@ -12,7 +12,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 
 		/// <summary>Lexes the text and returns each token as "Key:text", joined by spaces.</summary>
 		private static string Lex(string text) {
-			var tokens = new XmlLexer().GetTokens(new TextBufferReader(text)).ToList();
+			var tokens = new XmlLexer().GetTokens(new TextBufferReader(new TextSnapshot(null, text))).ToList();
 			Assert.Equal(text, string.Concat(tokens.Select(t => text.Substring(t.StartOffset, t.Length))));
 			return string.Join(" ", tokens.Select(t => t.Key + ":" + text.Substring(t.StartOffset, t.Length)));
 		}
@@ -49,7 +49,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 		public void StartTagReadsNamesAttributesAndEnds() {
 			Assert.Equal("StartTagStartDelimiter:< StartTagName:p:a StartTagText:  StartTagAttributeName:x StartTagAttributeValueStartDelimiter:= \" StartTagAttributeValueText:1 StartTagAttributeValueEndDelimiter:\" StartTagAttributeName:y StartTagAttributeValueStartDelimiter:=' StartTagAttributeValueEndDelimiter:' StartTagEndDelimiter:/> StartTagStartDelimiter:< StartTagName:b StartTagEndDelimiter:>",
 				Lex("<p:a x= \"1\"y=''/><b>"));
-			var states = new XmlLexer().GetTokens(new TextBufferReader("<a x='1'>")).Select(t => t.LexicalStateId).ToArray();
+			var states = new XmlLexer().GetTokens(new TextBufferReader(new TextSnapshot(null, "<a x='1'>"))).Select(t => t.LexicalStateId).ToArray();
 			Assert.Equal(new[] { 2, 2, 2, 2, 4, 4, 4, 2 }, states);
 		}
 

@@ -67,7 +67,7 @@ namespace QuaneniaSoftware.Text.Parsing.Implementation {
 		public ParseRequest(ISyntaxLanguage language, ITextSnapshot snapshot) {
 			Language = language;
 			Snapshot = snapshot;
-			TextBufferReader = new TextBufferReader(snapshot.Text);
+			TextBufferReader = new TextBufferReader(snapshot);
 		}
 
 		public ISyntaxLanguage Language { get; }

@@ -60,7 +60,7 @@ namespace QuaneniaSoftware.Text {
 					var lexer = ((Document as ICodeDocument)?.Language)?.GetService<ILexer>();
 					tokens = new List<IToken>();
 					if (lexer != null) {
-						foreach (var token in lexer.GetTokens(new TextBufferReader(text)))
+						foreach (var token in lexer.GetTokens(new TextBufferReader(this)))
 							tokens.Add(token);
 					}
 				}
@@ -100,7 +100,7 @@ namespace QuaneniaSoftware.Text {
 			return new TextRange(start, end);
 		}
 
-		public ITextBufferReader GetMergedBufferReader() => new TextBufferReader(text);
+		public ITextBufferReader GetMergedBufferReader() => new TextBufferReader(this);
 
 		public ITextSnapshotReader GetReader(int offset) => new TextSnapshotReader(this, offset);
 

@@ -107,13 +107,13 @@ namespace QuaneniaSoftware.Text.Implementation {
 		}
 	}
 
-	/// <summary>Reads the characters of a text.</summary>
+	/// <summary>Reads the characters of a snapshot's text.</summary>
 	public class TextBufferReader : ITextBufferReader {
+		private readonly ITextSnapshot snapshot;
 		private readonly string text;
 		private readonly Stack<int> offsets = new Stack<int>();
-		private List<int> lineStarts;
 
-		public TextBufferReader(string text) { this.text = text ?? string.Empty; }
+		public TextBufferReader(ITextSnapshot snapshot) { this.snapshot = snapshot; this.text = snapshot.Text; }
 
 		public int Offset { get; set; }
 		public int Length => text.Length;
@@ -131,19 +131,7 @@ namespace QuaneniaSoftware.Text.Implementation {
 			return text.Substring(start, Math.Max(0, Math.Min(length, text.Length - start)));
 		}
 
-		public TextPosition OffsetToPosition(int offset) {
-			if (lineStarts == null) {
-				lineStarts = new List<int> { 0 };
-				for (int i = 0; i < text.Length; i++) {
-					if ((text[i] == '\r') && (i + 1 < text.Length) && (text[i + 1] == '\n')) i++;
-					if ((text[i] == '\r') || (text[i] == '\n')) lineStarts.Add(i + 1);
-				}
-			}
-			offset = Math.Max(0, Math.Min(offset, text.Length));
-			int line = lineStarts.BinarySearch(offset);
-			if (line < 0) line = ~line - 1;
-			return new TextPosition(line, offset - lineStarts[line]);
-		}
+		public TextPosition OffsetToPosition(int offset) => snapshot.OffsetToPosition(offset);
 
 		public TextReader AsTextReader() => new StringReader(text.Substring(Math.Min(Offset, text.Length)));
 	}
