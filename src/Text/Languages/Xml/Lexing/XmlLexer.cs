@@ -108,14 +108,15 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Lexing {
 			/// <summary>Reads element content: text, white space, entities and the start of markup.</summary>
 			private void ScanContent() {
 				char c = this[position];
+				int entityLength = (c == '&' ? ScanEntityLength() : 0);
 				if (c == '<') {
 					ScanMarkupStart();
 				}
 				else if (Char.IsWhiteSpace(c)) {
 					Add(XmlTokenId.Whitespace, LengthWhile(Char.IsWhiteSpace));
 				}
-				else if ((c == '&') && (ScanEntityLength() > 0)) {
-					Add(XmlTokenId.Entity, ScanEntityLength());
+				else if (entityLength > 0) {
+					Add(XmlTokenId.Entity, entityLength);
 				}
 				else {
 					// Text runs to the next markup or entity, without its trailing white space.
