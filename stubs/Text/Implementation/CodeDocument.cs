@@ -33,8 +33,7 @@ namespace QuaneniaSoftware.Text.Implementation {
 
 		public void SetText(string text) {
 			var previous = (TextSnapshot)CurrentSnapshot;
-			CurrentSnapshot = new TextSnapshot(this, text, previous, new List<TextChangeOperation> { new TextChangeOperation(0, previous.Length, (text ?? string.Empty).Length) });
-			Parse();
+			ApplySnapshot(new TextSnapshot(this, text, previous, new List<TextChangeOperation> { new TextChangeOperation(0, previous.Length, (text ?? string.Empty).Length) }));
 		}
 
 		public ITextChange CreateTextChange(TextChangeTypes type, ITextChangeOptions options) => new TextChange(this, CurrentSnapshot, type, options);
