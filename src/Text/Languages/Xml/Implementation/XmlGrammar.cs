@@ -356,8 +356,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <summary>Reports an error when the current token does not start with the end tag delimiter.</summary>
 		private void CheckEndTagEndDelimiter(IParserState state) {
 			Int32 offset = state.TokenReader.Token.StartOffset;
-			// The offset can equal the snapshot length, so the indexer is reached with that value.
-			if ((offset >= 0) && (offset <= state.Snapshot.Length)) {
+			if ((offset >= 0) && (offset < state.Snapshot.Length)) {
 				if (state.Snapshot[offset] != '>') {
 					state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(LLParserSRName.ParseErrorExpectedTerminal, SR.GetString(SRName.TerminalEndTagEndDelimiterErrorAlias)), state.TokenReader.Token.PositionRange));
 				}
@@ -401,7 +400,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <summary>Reports an invalid attribute name and recovers.</summary>
 		private void OnAttributeNameError(IParserState state) {
 			Int32 offset = state.TokenReader.Token.StartOffset;
-			if ((offset >= 0) && (offset <= state.Snapshot.Length)) {
+			if ((offset >= 0) && (offset < state.Snapshot.Length)) {
 				// Whitespace where a name was expected is left alone, so only real stray
 				// characters are reported and skipped.
 				if (Char.IsWhiteSpace(state.Snapshot[offset]) == false) {
