@@ -101,7 +101,7 @@ public class XmlSchemaResolverTests {
 	[Fact]
 	public void DefaultNamespaceIsTheEmptyPrefixMapping() {
 		var resolver = new XmlSchemaResolver();
-		Assert.Equal(XmlNamespaces.XmlPrefix, resolver.DefaultNamespace);
+		Assert.Equal(string.Empty, resolver.DefaultNamespace);
 		resolver.DefaultNamespace = "urn:d";
 		Assert.Equal("urn:d", resolver.DefaultNamespacePrefixMappings[""]);
 		resolver.DefaultNamespace = null;

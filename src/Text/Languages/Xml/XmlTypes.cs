@@ -58,12 +58,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml {
 		RemoveEmptyLines,
 	}
 
-	/// <summary>Holds the namespaces that the add-on knows by name.</summary>
-	public static class XmlNamespaces {
-		/// <summary>The namespace that a new schema resolver maps unprefixed names to: none.</summary>
-		public const string XmlPrefix = "";
-	}
-
 	/// <summary>Provides information about the XSD schemas that a document is edited against.</summary>
 	public interface IXmlSchemaResolver {
 		string DefaultNamespace { get; set; }

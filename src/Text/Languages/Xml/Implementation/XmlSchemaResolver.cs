@@ -29,10 +29,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// Initializes a new instance of the <see cref="XmlSchemaResolver"/> class.
 		/// </summary>
 		public XmlSchemaResolver() {
-			// The empty key holds the default namespace, so a new resolver starts with the XML
-			// prefix as its default rather than no default at all.
+			// The empty key holds the default namespace, so a new resolver maps unprefixed names
+			// to no namespace.
 			this.defaultNamespacePrefixMappings = new Dictionary<string, string>();
-			this.defaultNamespacePrefixMappings[String.Empty] = XmlNamespaces.XmlPrefix;
+			this.defaultNamespacePrefixMappings[String.Empty] = String.Empty;
 		}
 
 		#endregion
