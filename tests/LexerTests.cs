@@ -36,6 +36,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 			Assert.Equal("XmlProcessingInstruction", Classify("pi data"));
 			Assert.Equal("XmlDeclaration", Classify(" version=\"1.0\""));
 			Assert.Equal("XmlDelimiter", Classify("/>"));
+			Assert.Equal("XmlDelimiter", Classify("<!--"));
+			Assert.Equal("XmlDelimiter", Classify("-->"));
+			Assert.Equal("XmlDelimiter", Classify("=\""));
+			Assert.Equal("XmlDelimiter", Classify("'"));
 			Assert.Null(Classify("text"));
 			Assert.Single(tagger.GetTags(new[] { new TextSnapshotRange(document.CurrentSnapshot, 26, 28) }));
 		}

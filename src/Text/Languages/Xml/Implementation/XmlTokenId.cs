@@ -194,7 +194,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				((id >= InvalidEndTagStartDelimiter) && (id <= InvalidStartTagStartDelimiter)) ||
 				((id >= StartTagStartDelimiter) && (id <= StartTagEndDelimiter)) ||
 				(id == StartTagNextTagStartDelimiter) ||
+				((id >= StartTagAttributeValueStartDelimiter) && (id <= StartTagAttributeValueEndDelimiter)) ||
 				((id >= EndTagStartDelimiter) && (id <= EndTagEndDelimiter)) ||
+				((id >= CommentStartDelimiter) && (id <= CommentEndDelimiter)) ||
 				((id >= ProcessingInstructionStartDelimiter) && (id <= ProcessingInstructionEndDelimiter)) ||
 				((id >= DeclarationStartDelimiter) && (id <= DeclarationEndDelimiter)) ||
 				((id >= CDataSectionStartDelimiter) && (id <= DocTypeDeclarationEndDelimiter)) ||
