@@ -60,6 +60,18 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 		}
 
 		[Fact]
+		public void EndTagBeforeTheScanWindowLeavesTheEnclosingTag() {
+			// With no parse data the scan reads 100 tag tokens back, and stops inside <a> after its end tag.
+			string text = "<r><a>" + string.Concat(Enumerable.Repeat("<c></c>", 60)) + "</a><b>x";
+			var language = new XmlSyntaxLanguage();
+			var document = new CodeDocument { Language = language };
+			document.SetText(text);
+			document.ParseData = null;
+			var context = language.GetService<XmlContextFactory>().CreateContext(new TextSnapshotOffset(document.CurrentSnapshot, text.Length));
+			Assert.Equal("b", Hierarchy(context));
+		}
+
+		[Fact]
 		public void PrefixedElementTakesItsDeclaredNamespace() {
 			var context = CreateContext("note", 2);
 			Assert.Equal("p", context.TargetElement.NamespacePrefix);

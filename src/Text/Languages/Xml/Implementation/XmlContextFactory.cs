@@ -184,15 +184,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 }
             }
 
-            // Pop off any extra elements on the stack that don't have enough skipped nodes to match them
-            if (currentQualifiedNameStack.Count > 0) {
-                // Each end tag still on the stack had no matching start tag in the scan window, so
-                // it closes one of the innermost skipped tags, which sit at the end of the list.
-                // For example, 3 skipped tags and 1 unmatched end name leave 2.
-                int removeCount = Math.Min(skippedParts.Count, currentQualifiedNameStack.Count);
-                if (removeCount > 0)
-                    skippedParts.RemoveRange(skippedParts.Count - removeCount, removeCount);
-            }
+            // An end tag still on the stack had no matching start tag in the scan window. Tags are
+            // only skipped while no end tag is unmatched, so it comes before every skipped tag and
+            // closes none of them.
 
             // Integrate with main list
             if (skippedParts.Count > 0) {
