@@ -432,7 +432,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			if ((current != null) && (current.Id == XmlTokenId.StartTagAttributeName)) {
 				int startOffset = current.StartOffset;
 				reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeValueEndDelimiter, XmlTokenId.StartTagEndDelimiter);
-				if (reader.Token.Id == XmlTokenId.StartTagAttributeValueEndDelimiter)
+				if (reader.Token?.Id == XmlTokenId.StartTagAttributeValueEndDelimiter)
 					result = reader.Token.EndOffset - startOffset;
 			}
 
