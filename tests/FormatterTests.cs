@@ -26,6 +26,15 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 			Assert.Equal("<r>\n\t<!-- c -->\n\t<a x=\"1\">\n\t\t<b>t &amp; u</b>\n\t\t<![CDATA[d]]>\n\t</a>\n\n\n\t<e/>\n</r>", Format(text));
 		}
 
+		[Fact]
+		public void CaretWithNoSelectionFormatsTheDocument() {
+			var document = new CodeDocument { Language = new XmlSyntaxLanguage() };
+			document.SetText("<r><a/></r>");
+			var caret = new TextPositionRange(document.CurrentSnapshot.OffsetToPosition(3));
+			document.Language.GetService<ITextFormatter>().Format(document.CurrentSnapshot, TextPositionRange.CreateCollection(caret, true));
+			Assert.Equal("<r>\n\t<a/>\n</r>", document.CurrentSnapshot.Text);
+		}
+
 		[Theory]
 		[InlineData(XmlAttributeSpacingMode.Preserve, "<r>\n\t<a  x=\"1\"   y= \"2\"/>\n\t<b\n z=\"3\"/>\n</r>")]
 		[InlineData(XmlAttributeSpacingMode.NormalizeWhitespace, "<r>\n\t<a x=\"1\" y= \"2\" />\n\t<b z=\"3\" />\n</r>")]

@@ -53,7 +53,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			ITextChange change = snapshot.Document.CreateTextChange(TextChangeTypes.AutoFormat, options);
 
 			TextSnapshotRange[] snapshotRanges;
-			if (mode == TextFormatMode.All)
+			if ((mode == TextFormatMode.All) || ((mode == TextFormatMode.SelectionOrDocument) && selectionPositionRanges.All(pr => pr.IsZeroLength)))
 				snapshotRanges = new TextSnapshotRange[1] { snapshot.SnapshotRange };
 			else {
 				snapshotRanges = selectionPositionRanges.Select(pr => new TextSnapshotRange(
