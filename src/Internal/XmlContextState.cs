@@ -57,7 +57,7 @@ namespace QuaneniaSoftware.Internal
 		#pragma warning restore 1591
 
 		/// <summary>
-		/// Returns a hash code based on the snapshot offset of the context.
+		/// Returns a hash code based on the initialization snapshot range of the context.
 		/// </summary>
 		/// <returns>
 		/// A 32-bit signed integer hash code.
@@ -66,10 +66,7 @@ namespace QuaneniaSoftware.Internal
 		public override int GetHashCode()
 		#pragma warning restore 1591
 		{
-			// Hashing uses only the offset, which Equals never compares. Two equal states whose
-			// offsets differ will therefore hash differently, so this type should not be relied on
-			// as a dictionary or set key.
-			return this.SnapshotOffset.GetHashCode();
+			return this.InitializationSnapshotRange.GetHashCode();
 		}
 
 		/// <summary>
