@@ -374,7 +374,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                         // Looking ahead stops at the next attribute name or at the tag end, so
                         // only a value belonging to this attribute is read.
                         reader.GoToNextTokenWithId(XmlTokenId.StartTagAttributeName, XmlTokenId.StartTagAttributeValueText, XmlTokenId.StartTagEndDelimiter);
-                        if (reader.Token.Id == XmlTokenId.StartTagAttributeValueText)
+                        if (reader.Token?.Id == XmlTokenId.StartTagAttributeValueText)
                             value = reader.TokenText.Trim();
                     }
                     finally {
