@@ -41,6 +41,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Tests {
 		[InlineData(XmlAttributeSpacingMode.SeparateLines, "<r>\n\t<a\n\t\tx=\"1\"\n\t\ty= \"2\" />\n\t<b z=\"3\" />\n</r>")]
 		public void AttributeSpacingModes(XmlAttributeSpacingMode mode, string expected) {
 			Assert.Equal(expected, Format("<r>\n<a  x=\"1\"   y = \"2\"/><b\n z=\"3\"/>\n</r>", f => f.AttributeSpacingMode = mode));
+			Assert.Equal("<u x=1/>", Format("<u x=1/>", f => f.AttributeSpacingMode = mode));
 		}
 
 		[Theory]

@@ -286,6 +286,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					case XmlTokenId.StartTagText:
 						newIndent = null;
 
+						// A stray character in a start tag is kept; only white space is respaced
+						if (tokenText.Trim().Length > 0)
+							break;
+
 						int attributePreviousId = (GetPreviousToken(reader)?.Id ?? -2);
 						int attributeNextId = (reader.Token?.Id ?? -2);
 						if ((attributePreviousId == XmlTokenId.StartTagAttributeName) && (attributeNextId == XmlTokenId.StartTagAttributeValueStartDelimiter)) {
