@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using QuaneniaSoftware.Internal;
 using QuaneniaSoftware.Text;
+using QuaneniaSoftware.Text.Languages.Xml.Ast;
 using QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation;
 using QuaneniaSoftware.Text.Lexing;
 using QuaneniaSoftware.Text.Parsing;
@@ -89,31 +90,31 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <summary>Skips ahead to a token where content parsing can resume.</summary>
 		private IParserErrorResult OnContentError(IParserState state) {
 			state.TokenReader.AdvanceTo(
-				12007,
-				12016,
-				12028,
-				12019,
-				12030,
-				12025,
-				12022);
+				XmlTokenId.StartTagStartDelimiter,
+				XmlTokenId.EndTagStartDelimiter,
+				XmlTokenId.CDataSectionStartDelimiter,
+				XmlTokenId.CommentStartDelimiter,
+				XmlTokenId.DocTypeDeclarationStartDelimiter,
+				XmlTokenId.DeclarationStartDelimiter,
+				XmlTokenId.ProcessingInstructionStartDelimiter);
 			return ParserErrorResults.Continue;
 		}
 
 		/// <summary>Skips ahead to a token where element parsing can resume.</summary>
 		private IParserErrorResult OnElementError(IParserState state) {
 			state.TokenReader.AdvanceTo(
-				12019,
-				12025,
-				12022,
-				12034);
+				XmlTokenId.CommentStartDelimiter,
+				XmlTokenId.DeclarationStartDelimiter,
+				XmlTokenId.ProcessingInstructionStartDelimiter,
+				XmlTokenId.DocTypeDeclarationInternalSubsetEndDelimiter);
 			return ParserErrorResults.Continue;
 		}
 
 		/// <summary>Skips ahead to a token where attribute parsing can resume.</summary>
 		private IParserErrorResult OnAttributeError(IParserState state) {
 			state.TokenReader.AdvanceTo(
-				12008,
-				12011);
+				XmlTokenId.StartTagEndDelimiter,
+				XmlTokenId.StartTagNextTagStartDelimiter);
 			return ParserErrorResults.Continue;
 		}
 
@@ -131,7 +132,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <summary>Returns whether the look-ahead token is a single character.</summary>
 		private Boolean IsSingleCharacterLookAhead(IParserState state) {
 			IToken token = state.TokenReader.LookAheadToken;
-			if (token.Id == 12008) {
+			if (token.Id == XmlTokenId.StartTagEndDelimiter) {
 				// Only one token id qualifies; a token of that id with more than one character
 				// returns false.
 				return (token.Length == 1);
@@ -143,12 +144,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		private Boolean CanCloseCurrentElement(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context != null) {
-				if (state.TokenReader.LookAheadToken.Id == 12016) {
+				if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStartDelimiter) {
 					// Index 2 skips the end tag start token to reach the name, or the token that
 					// follows it when no name is present.
 					IToken token = state.TokenReader.GetLookAheadToken(2);
-					if ((token.Id == 12015) || (token.Id == 12017)) {
-						if (token.Id == 12015) {
+					if ((token.Id == XmlTokenId.EndTagText) || (token.Id == XmlTokenId.EndTagEndDelimiter)) {
+						if (token.Id == XmlTokenId.EndTagText) {
 							String elementName = context.ElementStack.Peek().Value;
 							String endTagName = state.TokenReader.GetTokenText(token).Trim();
 							if (elementName == endTagName) return true;
@@ -170,12 +171,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		private Boolean IsUnmatchedEndTag(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context != null) {
-				if (state.TokenReader.LookAheadToken.Id == 12016) {
+				if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStartDelimiter) {
 					IToken token = state.TokenReader.GetLookAheadToken(2);
-					if ((token.Id == 12015) || (token.Id == 12017)) {
+					if ((token.Id == XmlTokenId.EndTagText) || (token.Id == XmlTokenId.EndTagEndDelimiter)) {
 						// An end tag without a name gets a null name, which no open element is
 						// expected to match, so it counts as unmatched.
-						String endTagName = (token.Id == 12015 ? state.TokenReader.GetTokenText(token).Trim() : null);
+						String endTagName = (token.Id == XmlTokenId.EndTagText ? state.TokenReader.GetTokenText(token).Trim() : null);
 						IAstNode matchingElement = null;
 						// Stack enumeration runs from the innermost element outwards, so the
 						// nearest open element with that name is found first.
@@ -219,7 +220,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						Element rootElement = null;
 						if (rootNode.HasChildren) {
 							foreach (IAstNode childNode in rootNode.Children) {
-								if (childNode.Id == 15004) {
+								if (childNode.Id == XmlAstNodeId.Element) {
 									rootElement = (childNode as Element);
 									if (rootElement != null) {
 										// Counting stops at two, so the switch only ever sees 0, 1
@@ -278,7 +279,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			if (!match.Node.HasChildren) return;
 
 			IAstNode startTag = match.Node.Children[0];
-			if ((startTag != null) && (startTag.Id != 15006)) {
+			if ((startTag != null) && (startTag.Id != XmlAstNodeId.StartTag)) {
 				startTag = null;
 			}
 
@@ -291,7 +292,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			IAstNode endTag = match.Node.Children[match.Node.Children.Count - 1];
 			if ((endTag == null) || (endTag == startTag)) return;
 
-			if (endTag.Id != 15007) {
+			if (endTag.Id != XmlAstNodeId.EndTag) {
 				// A last child that is not an end tag is cleared rather than kept, so the element
 				// ends up with no end tag node.
 				match.Node.Children[match.Node.Children.Count - 1] = null;

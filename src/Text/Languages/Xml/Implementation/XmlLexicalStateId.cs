@@ -75,12 +75,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// <summary>
 		/// Gets the minimum id.
 		/// </summary>
-		public override Int32 MinId => 1;
+		public override Int32 MinId => Default;
 		
 		/// <summary>
 		/// Gets the maximum id.
 		/// </summary>
-		public override Int32 MaxId => 11;
+		public override Int32 MaxId => CDataSection;
 		
 		/// <summary>
 		/// When overridden in a derived class, returns a value indicating if the specified id is valid for the <see cref="ILexicalStateIdProvider"/>.

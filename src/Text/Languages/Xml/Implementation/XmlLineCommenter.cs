@@ -13,9 +13,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// These token ids must match the ids the XML lexer assigns to comment text, start and end
 		/// tokens.
 		/// </summary>
-		private const Int32 CommentTextTokenId = 12018;
-		private const Int32 CommentStartTokenId = 12019;
-		private const Int32 CommentEndTokenId = 12020;
+		private const Int32 CommentTextTokenId = XmlTokenId.CommentText;
+		private const Int32 CommentStartTokenId = XmlTokenId.CommentStartDelimiter;
+		private const Int32 CommentEndTokenId = XmlTokenId.CommentEndDelimiter;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="XmlLineCommenter"/> class.

@@ -17,7 +17,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
 		/// </summary>
 		public override int Id {
 			get {
-				return 15002;
+				return XmlAstNodeId.Comment;
 			}
 		}
 	}

@@ -61,7 +61,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
 		/// </summary>
 		public override int Id {
 			get {
-				return 15000;
+				return XmlAstNodeId.CompilationUnit;
 			}
 		}
 	}
