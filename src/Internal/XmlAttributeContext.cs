@@ -101,12 +101,12 @@ namespace QuaneniaSoftware.Internal
 		}
 		#pragma warning restore 1591
 
-		private System.Xml.XmlQualifiedName qualifiedName;
+		private XmlQualifiedName qualifiedName;
 		/// <summary>
 		/// Gets the node's qualified name.
 		/// </summary>
 		#pragma warning disable 1591
-		public System.Xml.XmlQualifiedName QualifiedName
+		public XmlQualifiedName QualifiedName
 		{
 			get
 			{
@@ -176,7 +176,7 @@ namespace QuaneniaSoftware.Internal
 				xmlNamespace = null;
 			// The local name comes from the attribute's Name property, so a prefix and the text
 			// around it are already stripped before the qualified name is built.
-			QualifiedName = new System.Xml.XmlQualifiedName(attribute.Name, xmlNamespace);
+			QualifiedName = new XmlQualifiedName(attribute.Name, xmlNamespace);
 		}
 		#endregion
 			

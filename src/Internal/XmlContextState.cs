@@ -115,7 +115,7 @@ namespace QuaneniaSoftware.Internal
 		public override string ToString()
 		#pragma warning restore 1591
 		{
-			return QuaneniaSoftware.Internal.StringTable.uQr(298) + Type.ToString() + QuaneniaSoftware.Internal.StringTable.uQr(176);
+			return StringTable.uQr(298) + Type.ToString() + StringTable.uQr(176);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace QuaneniaSoftware.Internal
 			// A deleted offset is rejected up front because every later use of the context depends
 			// on a live offset. The exception type used here is ArgumentNullException.
 			if (offset.IsDeleted)
-				throw new ArgumentNullException(QuaneniaSoftware.Internal.StringTable.uQr(266));
+				throw new ArgumentNullException(StringTable.uQr(266));
 			
 			this.SnapshotOffset = offset;
 			// The schema resolver may be null, which is how "no resolver applies" is represented.

@@ -14,7 +14,6 @@ namespace QuaneniaSoftware.Internal
 		/// </summary>
 		private TextSnapshotRange snapshotRange;
 		#region Name
-		#pragma warning disable 1591
 
 		/// <summary>
 		/// Gets the value of the node stripped of any prefix.
@@ -32,7 +31,7 @@ namespace QuaneniaSoftware.Internal
 
 				// Only the first colon counts. Everything after it is the local name, so "a:b:c"
 				// gives the local name "b:c".
-				int colonIndex = value.IndexOf(QuaneniaSoftware.Internal.StringTable.uQr(182), StringComparison.Ordinal);
+				int colonIndex = value.IndexOf(StringTable.uQr(182), StringComparison.Ordinal);
 				if (colonIndex == -1)
 					return value.Trim();
 
@@ -42,14 +41,12 @@ namespace QuaneniaSoftware.Internal
 		#pragma warning restore 1591
 
 		#region GetSnapshotRange
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public TextSnapshotRange GetSnapshotRange()
 		{
 			return snapshotRange;
 		}
 		#endregion
 		#region SetSnapshotRange
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public void SetSnapshotRange(TextSnapshotRange range)
 		{
 			snapshotRange = range;
@@ -57,13 +54,11 @@ namespace QuaneniaSoftware.Internal
 		#endregion
 		#endregion
 		#region GetPrefix
-		#pragma warning disable 1591
 
 		/// <summary>
 		/// Gets the namespace prefix of the node.
 		/// </summary>
 		#pragma warning disable 1591
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public string GetPrefix()
 		{
 			TextSnapshotRange nameSnapshotRange = GetSnapshotRange();
@@ -73,7 +68,7 @@ namespace QuaneniaSoftware.Internal
 			if (string.IsNullOrEmpty(value))
 				return null;
 			
-			int colonIndex = value.IndexOf(QuaneniaSoftware.Internal.StringTable.uQr(182), StringComparison.Ordinal);
+			int colonIndex = value.IndexOf(StringTable.uQr(182), StringComparison.Ordinal);
 			if (colonIndex == -1)
 				return null;
 
@@ -93,7 +88,7 @@ namespace QuaneniaSoftware.Internal
 		public override string ToString()
 		#pragma warning restore 1591
 		{
-			return QuaneniaSoftware.Internal.StringTable.uQr(188) + Name + QuaneniaSoftware.Internal.StringTable.uQr(176);
+			return StringTable.uQr(188) + Name + StringTable.uQr(176);
 		}
 		#endregion
 	}
