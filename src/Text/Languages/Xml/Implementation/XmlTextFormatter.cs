@@ -156,7 +156,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				int? newIndent = reformatState.GetIndentLevel();
 				string newValue = null;
 
-				switch (advanced != null ? advanced.Id : (int?)null) {
+				switch (advanced?.Id) {
 					case XmlTokenId.Whitespace:
 						newIndent = null;
 
@@ -197,7 +197,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 					case XmlTokenId.Default:
 					case XmlTokenId.Entity:
-						if (!(reformatState.GetCurrentTag()?.IsSelfClosing() ?? false))
+						if (!(reformatState.GetCurrentTag()?.IsContentOnSeparateLines() ?? false))
 							break;
 
 						if (advanced.StartOffset <= reformatState.GetRange().StartOffset)
@@ -229,7 +229,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						break;
 
 					case XmlTokenId.CDataSectionStartDelimiter:
-						if (!(reformatState.GetCurrentTag()?.IsSelfClosing() ?? false) || !IsAfterMarkup(reader))
+						if (!(reformatState.GetCurrentTag()?.IsContentOnSeparateLines() ?? false) || !IsAfterMarkup(reader))
 							break;
 
 						if (advanced.StartOffset <= reformatState.GetRange().StartOffset)
@@ -263,14 +263,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							nameTag.SetName(tokenText.Trim());
 
 							if (this.AttributeSpacingMode == XmlAttributeSpacingMode.SeparateLines)
-								nameTag.SetHasEquals(HasMultipleAttributes(reader));
+								nameTag.SetHasMultipleAttributes(HasMultipleAttributes(reader));
 						}
 
 						break;
 
 					case XmlTokenId.StartTagAttributeName:
 						newIndent = reformatState.GetIndentLevel() + 1;
-						int? nameWidth = GetAttributeValueWidth(reader);
+						int? nameWidth = GetAttributeWidth(reader);
 
 						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + nameWidth.GetValueOrDefault());
 						break;
@@ -297,7 +297,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							break;
 						}
 
-						int? attributeWidth = GetAttributeValueWidth(reader);
+						int? attributeWidth = GetAttributeWidth(reader);
 						reformatState.SetOutputColumn(reformatState.GetOutputColumn() + 1);
 
 						switch (this.AttributeSpacingMode) {
@@ -316,7 +316,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 									break;
 
 								// Put each attribute on its own line when the tag has several attributes
-								if (reformatState.GetCurrentTag()?.GetHasEquals() == true)
+								if (reformatState.GetCurrentTag()?.GetHasMultipleAttributes() == true)
 									newValue = "\n";
 								else if ((attributePreviousId == XmlTokenId.StartTagName) && this.HasTagWrapLength && (reformatState.GetOutputColumn() + attributeWidth.GetValueOrDefault() > this.TagWrapLength))
 									newValue = "\n";
@@ -332,7 +332,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 							ElementInfo openTag = reformatState.GetCurrentTag();
 							if (openTag != null)
-								openTag.SetSelfClosing(IsContentOnSeparateLines(reader, reformatState));
+								openTag.SetContentOnSeparateLines(IsContentOnSeparateLines(reader, reformatState));
 
 							break;
 						}
@@ -357,7 +357,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						reformatState.PopTag();
 
 						// Keep the end tag of an element whose content stays on one line in place
-						if (!(closedTag?.IsSelfClosing() ?? true) && (closedTag.GetName() == endTagName))
+						if (!(closedTag?.IsContentOnSeparateLines() ?? true) && (closedTag.GetName() == endTagName))
 							break;
 
 						if (advanced.StartOffset < reformatState.GetRange().StartOffset)
@@ -412,7 +412,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// </summary>
 		/// <param name="reader">An <see cref="ITextSnapshotReader"/> positioned near an attribute.</param>
 		/// <returns>The width of the attribute, or null if it could not be determined.</returns>
-		private static int? GetAttributeValueWidth(ITextSnapshotReader reader) {
+		private static int? GetAttributeWidth(ITextSnapshotReader reader) {
 			int? result = null;
 			int savedOffset = reader.Offset;
 
@@ -521,7 +521,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			switch (previousId) {
 				case XmlTokenId.StartTagEndDelimiter:
 				case XmlTokenId.CDataSectionEndDelimiter:
-					result |= reformatState.GetCurrentTag()?.IsSelfClosing() ?? false;
+					result |= reformatState.GetCurrentTag()?.IsContentOnSeparateLines() ?? false;
 					break;
 
 				case XmlTokenId.EndTagEndDelimiter:
@@ -536,7 +536,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			switch (currentId) {
 				case XmlTokenId.EndTagStartDelimiter:
 				case XmlTokenId.CDataSectionStartDelimiter:
-					result |= reformatState.GetCurrentTag()?.IsSelfClosing() ?? false;
+					result |= reformatState.GetCurrentTag()?.IsContentOnSeparateLines() ?? false;
 					break;
 
 				case XmlTokenId.StartTagStartDelimiter:
@@ -696,40 +696,40 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		}
 
 		private class ElementInfo {
-			private bool isSelfClosing;
-			private bool? hasEquals;
+			private bool isContentOnSeparateLines;
+			private bool? hasMultipleAttributes;
 			private string name;
 
 			/// <summary>
 			/// Gets whether the element content spans lines or is followed by other markup.
 			/// </summary>
 			/// <returns><c>true</c> if the element content is formatted on separate lines; otherwise, <c>false</c>.</returns>
-			public bool IsSelfClosing() {
-				return isSelfClosing;
+			public bool IsContentOnSeparateLines() {
+				return isContentOnSeparateLines;
 			}
 
 			/// <summary>
 			/// Sets whether the element content spans lines or is followed by other markup.
 			/// </summary>
 			/// <param name="value">The new value.</param>
-			public void SetSelfClosing(bool value) {
-				isSelfClosing = value;
+			public void SetContentOnSeparateLines(bool value) {
+				isContentOnSeparateLines = value;
 			}
 
 			/// <summary>
 			/// Gets whether the tag has multiple attributes.
 			/// </summary>
 			/// <returns><c>true</c> if the tag has multiple attributes; otherwise, <c>false</c> or null if unknown.</returns>
-			public bool? GetHasEquals() {
-				return hasEquals;
+			public bool? GetHasMultipleAttributes() {
+				return hasMultipleAttributes;
 			}
 
 			/// <summary>
 			/// Sets whether the tag has multiple attributes.
 			/// </summary>
 			/// <param name="value">The new value.</param>
-			public void SetHasEquals(bool? value) {
-				hasEquals = value;
+			public void SetHasMultipleAttributes(bool? value) {
+				hasMultipleAttributes = value;
 			}
 
 			/// <summary>
