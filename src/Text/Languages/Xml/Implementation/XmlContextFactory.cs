@@ -58,11 +58,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                         // Get the current element offset
                         int? startOffset = elementNode.StartOffset;
                         if (startOffset.HasValue) {
-                            var nameParts = new RawTag();
-                            nameParts.SetAstNode(astNode);
+                            var tag = new RawTag();
+                            tag.SetAstNode(astNode);
                             // The name range starts one past the element start to skip the "<".
-                            nameParts.SetStartTagRange(new TextSnapshotRange(targetSnapshotOffset.Snapshot, startOffset.Value + 1, startOffset.Value + 1 + elementNode.Name.Length));
-                            nameParts.SetRawName(elementNode.Name.Trim());
+                            tag.SetStartTagRange(new TextSnapshotRange(targetSnapshotOffset.Snapshot, startOffset.Value + 1, startOffset.Value + 1 + elementNode.Name.Length));
+                            tag.SetRawName(elementNode.Name.Trim());
 
                             // Store the attributes
                             if (elementNode.HasAttributes) {
@@ -79,12 +79,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                                                 // at offset 10 named "xmlns:a" gives the range 10 to
                                                 // 17.
                                                 attributeNameParts.SetSnapshotRange(new TextSnapshotRange(targetSnapshotOffset.Snapshot, attribute.StartOffset.Value, attribute.StartOffset.Value + name.Length));
-                                                nameParts.GetAttributes().Add(attributeNameParts);
+                                                tag.GetAttributes().Add(attributeNameParts);
 
                                                 // Check for a namespace
                                                 if (name.StartsWith("xmlns", StringComparison.Ordinal)) {
                                                     string value = (attribute.TextValue ?? string.Empty).Trim();
-                                                    AddNamespace(nameParts, name, value);
+                                                    AddNamespace(tag, name, value);
                                                 }
                                             }
                                         }
@@ -98,11 +98,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                                 if (startOffset.HasValue) {
                                     int? offset = elementNode.EndTag.EndOffset;
                                     if (offset.HasValue)
-                                        nameParts.SetEndTagRange(new TextSnapshotRange(targetSnapshotOffset.Snapshot, elementNode.EndTag.StartOffset.Value, elementNode.EndTag.EndOffset.Value));
+                                        tag.SetEndTagRange(new TextSnapshotRange(targetSnapshotOffset.Snapshot, elementNode.EndTag.StartOffset.Value, elementNode.EndTag.EndOffset.Value));
                                 }
                             }
 
-                            list.Add(nameParts);
+                            list.Add(tag);
                         }
                     }
                 }
@@ -131,10 +131,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
             int tokenCount = (parseData?.Ast != null ? 2 : 100);
             // The parse tree belongs to the parse data's snapshot, which can be older than the
             // reader's, so offsets are translated into it before the tree is searched.
-            ITextSnapshot prevTokenSnapshot = parseData?.Snapshot ?? reader.Snapshot;
+            ITextSnapshot astSnapshot = parseData?.Snapshot ?? reader.Snapshot;
 
             if (parseData != null)
-                AppendEnclosingXmlElements(retVal, parseData.Ast, new TextSnapshotOffset(reader.Snapshot, reader.Offset).TranslateTo(prevTokenSnapshot, TextOffsetTrackingMode.Negative));
+                AppendEnclosingXmlElements(retVal, parseData.Ast, new TextSnapshotOffset(reader.Snapshot, reader.Offset).TranslateTo(astSnapshot, TextOffsetTrackingMode.Negative));
 
             // Iterate while tracking skipped elements
             IToken token;
@@ -190,8 +190,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
             // Integrate with main list
             if (skippedParts.Count > 0) {
-                ITextSnapshot snapshot = prevTokenSnapshot;
-                TextSnapshotRange skippedNodesRange = skippedParts[0].GetStartTagRange().TranslateTo(snapshot, TextRangeTrackingModes.Default);
+                TextSnapshotRange skippedNodesRange = skippedParts[0].GetStartTagRange().TranslateTo(astSnapshot, TextRangeTrackingModes.Default);
                 int insertPos;
                 for (insertPos = 0; insertPos < retVal.Count; insertPos++) {
                     // Skipped tags are inserted at index 0 as the scan walks backward, so they run
@@ -287,8 +286,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 // Prepare the element list
                 if (parserInformation != null) {
                     List<IXmlElementContext> internalElementList = new List<IXmlElementContext>();
-                    foreach (RawTag nameParts in parserInformation) {
-                        XmlElementContext elementContext = new XmlElementContext(nameParts, namespaceDeclarations);
+                    foreach (RawTag tag in parserInformation) {
+                        XmlElementContext elementContext = new XmlElementContext(tag, namespaceDeclarations);
                         internalElementList.Add(elementContext);
                         elementList.Add(elementContext);
                     }
