@@ -140,7 +140,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <param name="name">The name of the element.</param>
 		/// <param name="elementNamespaceFilter">An optional namespace filter.</param>
 		/// <returns>The <see cref="XmlSchemaElement"/> that matches the name.</returns>
-		private XmlSchemaElement CachedGetGlobalSchemaElement(XmlQualifiedName name, Internal.WordFilter elementNamespaceFilter) {
+		private XmlSchemaElement FindGlobalSchemaElement(XmlQualifiedName name, Internal.WordFilter elementNamespaceFilter) {
 			if (name == null)
 				throw new ArgumentNullException("name");
 
@@ -362,7 +362,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <param name="name">The name of the element.</param>
 		/// <returns>The <see cref="XmlSchemaElement"/> that matches the name.</returns>
 		public XmlSchemaElement GetGlobalSchemaElement(XmlQualifiedName name) {
-			return this.CachedGetGlobalSchemaElement(name, null);
+			return this.FindGlobalSchemaElement(name, null);
 		}
 
 		/// <summary>
@@ -439,7 +439,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				if (simpleTypeRestriction != null) {
 					foreach (object itemFacet in simpleTypeRestriction.Facets) {
 						// The cast throws if a facet entry is not an XmlSchemaFacet.
-						XmlSchemaFacet facet = (System.Xml.Schema.XmlSchemaFacet)itemFacet;
+						XmlSchemaFacet facet = (XmlSchemaFacet)itemFacet;
 						facets.Add(facet);
 					}
 				}
