@@ -6,7 +6,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 	using QuaneniaSoftware.Text.Parsing.LLParser;
 	using QuaneniaSoftware.Text.Parsing.LLParser.Implementation;
 	using System.Linq;
-	using QuaneniaSoftware.Text.Utility;
 
 	/// <summary>
 	/// Represents a base parser for the Xml language parser.
@@ -89,7 +88,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			if (request.TextBufferReader != null)
 			{
 				// Check for a custom language-provided validator
-				var validator = ((IServiceLocator)request.Language)?.GetService<IXmlValidator>();
+				var validator = request.Language?.GetService<IXmlValidator>();
 				if (validator != null)
 				{
 					IAstNode root = null;
