@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.Schema;
 using QuaneniaSoftware.Text.RegularExpressions;
 using QuaneniaSoftware.Text.Utility;
-using CharClass = QuaneniaSoftware.Text.RegularExpressions.CharClass;
 
 namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
@@ -192,7 +191,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 									Directory.SetCurrentDirectory(dtdPath);
 								}
 							}
-							catch (ArgumentException) {} catch (System.IO.DirectoryNotFoundException) {} catch (System.IO.FileNotFoundException) {} catch (IOException) {}
+							catch (ArgumentException) {} catch (DirectoryNotFoundException) {} catch (FileNotFoundException) {} catch (IOException) {}
 							catch (NotSupportedException) {} catch (SecurityException) {} catch (UnauthorizedAccessException) {}
 						}
 
@@ -231,7 +230,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							try {
 								Directory.SetCurrentDirectory(originalCurrentDirectory);
 							}
-							catch (ArgumentException) {} catch (System.IO.DirectoryNotFoundException) {} catch (System.IO.FileNotFoundException) {} catch (IOException) {}
+							catch (ArgumentException) {} catch (DirectoryNotFoundException) {} catch (FileNotFoundException) {} catch (IOException) {}
 							catch (NotSupportedException) {} catch (SecurityException) {}
 						}
 					}
